@@ -26,28 +26,12 @@ namespace FuncForVB
                     while ((sLine = oReader.ReadLine()) != null)
                     {
                         oSent.AppendLine(sLine);
-                        if (bData)
+                        if (bData && sLine != ".")
                         {
-                            if (sLine == ".")
-                            {
-                                bData = false;
-                                oWriter.WriteLine("250 ok");
-                            }
+                            continue; // mail text up to the lone "."
                         }
-                        else if (sLine.StartsWith("DATA"))
-                        {
-                            bData = true;
-                            oWriter.WriteLine("354 go on");
-                        }
-                        else if (sLine.StartsWith("QUIT"))
-                        {
-                            oWriter.WriteLine("221 bye");
-                            break;
-                        }
-                        else
-                        {
-                            oWriter.WriteLine("250 ok");
-                        }
+                        bData = sLine.StartsWith("DATA");
+                        oWriter.WriteLine(bData ? "354 go on" : sLine.StartsWith("QUIT") ? "221 bye" : "250 ok");
                     }
                 }
                 oListener.Stop();
