@@ -51,6 +51,7 @@ namespace FuncForVB
 
             int nResult = FuncMain.SendMail(string.Join("\x1", "me@example.org", "pw", "127.0.0.1", sPort, "0", "Me",
                 "you@example.org", "Hi there", "<b>Hello</b>", sAttachFileName, "0"));
+            File.Delete(sAttachFileName);
 
             Assert.Equal(1, nResult);
             Assert.True(oPeer.Wait(10000));
