@@ -19,21 +19,20 @@ namespace FuncForVB
 
         public static int SendMail(string sParams)
         {
-            string sParmArr = sParams;
-            string[] ArrayTemp = sParmArr.Split("\x1".ToCharArray());
+            string[] sParmArr = sParams.Split("\x1".ToCharArray());
             int i = 0;
             bool bSend = false;
-            string sUserAccount = ArrayTemp[i++];
-            string sPsw = ArrayTemp[i++];
-            string sSmtpServer = ArrayTemp[i++];
-            int nPort = Convert.ToInt32(ArrayTemp[i++]);
-            bool bEnableSSL = ArrayTemp[i++] != "0";
-            string sFromUser = ArrayTemp[i++];
-            string sTo = ArrayTemp[i++];
-            string sSubject = ArrayTemp[i++];
-            string sBody = ArrayTemp[i++];
-            string sAttachFileName = ArrayTemp[i++];
-            bool bShowError = ArrayTemp[i++] != "0";
+            string sUserAccount = sParmArr[i++];
+            string sPsw = sParmArr[i++];
+            string sSmtpServer = sParmArr[i++];
+            int nPort = Convert.ToInt32(sParmArr[i++]);
+            bool bEnableSSL = sParmArr[i++] != "0";
+            string sFromUser = sParmArr[i++];
+            string sTo = sParmArr[i++];
+            string sSubject = sParmArr[i++];
+            string sBody = sParmArr[i++];
+            string sAttachFileName = sParmArr[i++];
+            bool bShowError = sParmArr[i++] != "0";
             bSend = SendAuthenticateMail(sUserAccount, sPsw, sSmtpServer, nPort, bEnableSSL, sFromUser, sTo, sSubject, sBody, sAttachFileName, bShowError);
             if (!bSend)
             {
